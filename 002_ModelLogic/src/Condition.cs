@@ -97,13 +97,13 @@ namespace Model.Logic
 		}
 
 		/// <summary>
-		/// Renames every matching key in the tree, but the || short-circuits, so in an operation
-		/// the second operand is only visited when the first made no change.
+		/// Renames every matching key in the tree; the non-short-circuit | visits both operands of an
+		/// operation.
 		/// </summary>
 		public bool IsCanReplaceRecursive (string fromKey, string toKey)
 		{
 			if (Operation != null) {
-				return Operation.OperatorA.IsCanReplaceRecursive (fromKey, toKey) || 
+				return Operation.OperatorA.IsCanReplaceRecursive (fromKey, toKey) | 
 					Operation.OperatorB.IsCanReplaceRecursive (fromKey, toKey);
 			}
 

@@ -82,14 +82,16 @@ namespace Model.Logic
 
 		/// <summary>
 		/// Brackets are left out only when the parent has the same operator, so "a+b+c" round-trips
-		/// flat, while a different child operator is wrapped, e.g. "(a+b)*c".
+		/// flat, while a different child operator is wrapped, e.g. "(a+b)*c". A right operand keeps
+		/// them unless the operator is +, *, and, or, xor, so "a-(b-c)" stays grouped.
 		/// </summary>
 		public string ToCompactString (Operation.Type parentOperation = Type.And)
 		{
+			Type parentB = (Operator != Type.Substraction && Operator != Type.Division && Operator < Type.More) ? Operator : Type.Error;
 			if (parentOperation == Operator) {
-				return string.Format ("{0}{1}{2}", OperatorA.ToCompactString (Operator), GetShortString (Operator), OperatorB.ToCompactString (Operator));
+				return string.Format ("{0}{1}{2}", OperatorA.ToCompactString (Operator), GetShortString (Operator), OperatorB.ToCompactString (parentB));
 			} else {
-				return string.Format ("({0}{1}{2})", OperatorA.ToCompactString (Operator), GetShortString (Operator), OperatorB.ToCompactString (Operator));
+				return string.Format ("({0}{1}{2})", OperatorA.ToCompactString (Operator), GetShortString (Operator), OperatorB.ToCompactString (parentB));
 			}
 		}
 

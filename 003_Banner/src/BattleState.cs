@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Profile;
-using Units;
 using UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;

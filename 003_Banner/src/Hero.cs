@@ -60,8 +60,8 @@ public sealed class Hero : MonoBehaviour
     private void Start()
     {
         FindDeps();
-        // A saved x of 0 is treated as no saved position, so the scene's coord is used then.
-        if (levelState[xVariable] != 0)
+        // (0, 0) is no saved position, as that cell is always cut off; the scene's coord is used then.
+        if (levelState[xVariable] != 0 || levelState[yVariable] != 0)
         {
             coord = new Vector2Int(levelState[xVariable], levelState[yVariable]);
         }

@@ -145,12 +145,10 @@ namespace Model.Logic.Parse
 			Token rootToken = PushBracketsToStack (ParseLiteralTokens (ParseLiteralTokens (ParseLiteralTokens (ParseTokens (ParseTokens (ParseTokens (ParseTokens (ParseTokens (ParseTokens (ParseTokens (ParseTokens (ParseTokens (ParseTokens (ParseTokens (ParseTokens (ParseTokens (ParseTokens (ParseTokens (ParseTokens (ParseTokens (tokenList, "(", Type.OpenBracket), ")", Type.CloseBracket), "+", Type.Addition), "-", Type.Substraction), "*", Type.Multiplication), "%", Type.Division), ">=", Type.EMore), "=>", Type.EMore), "<=", Type.ELess), "=<", Type.ELess), "==", Type.Equal), "<>", Type.NonEqual), "!=", Type.NonEqual), "=", Type.Equal), "<", Type.Less), ">", Type.More), " ", Type.Empty), "and", Type.And), "or", Type.Or), "xor", Type.Xor));     
 			rootToken.RemoveEmpty ();
 			// Each pass binds adjacent pairs left to right, so earlier passes bind tighter:
-			// "a+b*c" groups b*c first. Addition binds before subtraction, so "a-b+c" reads as
-			// a-(b+c).
-			rootToken.PushOperandPairsOnTop (Type.Multiplication);
-			rootToken.PushOperandPairsOnTop (Type.Division);
-			rootToken.PushOperandPairsOnTop (Type.Addition);
-			rootToken.PushOperandPairsOnTop (Type.Substraction);
+			// "a+b*c" groups b*c first. Operators of one rank share a pass, so "a-b+c" reads as
+			// (a-b)+c.
+			rootToken.PushOperandPairsOnTop (Type.Multiplication, Type.Division);
+			rootToken.PushOperandPairsOnTop (Type.Addition, Type.Substraction);
 			rootToken.PushOperandPairsOnTop (Type.More);
 			rootToken.PushOperandPairsOnTop (Type.EMore);
 			rootToken.PushOperandPairsOnTop (Type.Less);
@@ -200,13 +198,13 @@ namespace Model.Logic.Parse
 		/// operand, and i steps back so the new node can serve as the left side of the next
 		/// operator.
 		/// </summary>
-		public void PushOperandPairsOnTop (Type tokenType)
+		public void PushOperandPairsOnTop (params Type[] tokenTypes)
 		{
 			for (int i = 0; i < childrens.Count; ++i) {
 				if (childrens [i].TypeInfo == Type.RootOperation) {
-					childrens [i].PushOperandPairsOnTop (tokenType);
+					childrens [i].PushOperandPairsOnTop (tokenTypes);
 				}
-				if (childrens [i].TypeInfo == tokenType && CanUse (i - 1) && CanUse (i + 1)) {
+				if (System.Array.IndexOf (tokenTypes, childrens [i].TypeInfo) >= 0 && CanUse (i - 1) && CanUse (i + 1)) {
 					Token left = childrens [i - 1];
 					Token operation = childrens [i];
 					Token right = childrens [i + 1];

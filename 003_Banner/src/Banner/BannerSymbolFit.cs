@@ -1,0 +1,11 @@
+namespace Banner
+{
+    public enum BannerSymbolFit
+    {
+        Expand,
+        Full,
+        Height,
+        Width,
+        Fit
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public interface IHeroController
+{
+    void SendHero(Vector3 position);
+}

@@ -1,0 +1,9 @@
+namespace Model.Battle
+{
+    public enum TerrainType
+    {
+        None,
+        Land,
+        Empty
+    }
+}

@@ -1,0 +1,6 @@
+public enum UnitSize
+{
+    Small,
+    Medium,
+    Big
+}
