@@ -8,6 +8,8 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
 
+        public Material(Shader shader) { name = shader.name; }
+
         public Material(Material source)
         {
             name = source.name;
@@ -18,5 +20,11 @@ namespace UnityEngine
 
         public void SetColor(string propertyName, Color value) => colors[propertyName] = value;
         public Color GetColor(string propertyName) => colors.GetValueOrDefault(propertyName);
+    }
+
+    /// <summary>Every name is found; a shader here is only its name.</summary>
+    public sealed class Shader : Object
+    {
+        public static Shader Find(string name) => new Shader { name = name };
     }
 }

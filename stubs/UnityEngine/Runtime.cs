@@ -58,8 +58,9 @@ namespace UnityEngine
     {
         public static void Quit() => Engine.Quit();
 
+        // The engine makes the folder before the game reads its path.
         public static string persistentDataPath =>
-            Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH") is { Length: > 0 } path ? path : Path.Combine(Directory.GetCurrentDirectory(), "persistent");
+            Directory.CreateDirectory(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH") is { Length: > 0 } path ? path : Path.Combine(Directory.GetCurrentDirectory(), "persistent")).FullName;
     }
 
     public static class Screen
