@@ -30,6 +30,7 @@ public class ModelLogicTests
     [InlineData("(a+b)*c", 9)]
     [InlineData("a-(b-c)", 2)]
     [InlineData("b*(-c)", -6)]
+    [InlineData("2*(1+2*3)", 14)]
     public void ArithmeticKeepsPrecedenceOrderAndBrackets(string expression, int expected)
     {
         Assert.Equal(expected, Eval(expression));
@@ -64,6 +65,7 @@ public class ModelLogicTests
     [InlineData("12%(c%b)")]
     [InlineData("c>(b>a)")]
     [InlineData("10-3+2")]
+    [InlineData("a-(b-c+a)")]
     [InlineData("(a or b) and c")]
     public void CompactStringReadsBackToSameValue(string expression)
     {

@@ -208,6 +208,7 @@ namespace Model.Logic.Parse
 					Token left = childrens [i - 1];
 					Token operation = childrens [i];
 					Token right = childrens [i + 1];
+					right.PushOperandPairsOnTop (tokenTypes);
 					childrens [i - 1] = new Token {TypeInfo = Type.RootOperation, childrens = new List<Token> () {left, operation, right} };
 					childrens.RemoveAt (i + 1);
 					childrens.RemoveAt (i);
