@@ -139,8 +139,10 @@ public sealed class GameTests : EngineTest
     {
         EnterLevel();
         ClickAt("Portal");
-        Play("wait 4");
-        Assert.Equal(("Level2", "Level2"), (Scene, Game.Profile.Player.Map));
+        Play("wait 1.3");
+        Assert.Equal(("Level1", "Level2"), (Scene, Game.Profile.Player.Map));
+        Play("wait 3");
+        Assert.Equal("Level2", Scene);
         ClickAt("Portal");
         Play("wait 4");
         Assert.Equal(("Level1", "Level1"), (Scene, Game.Profile.Player.Map));

@@ -52,9 +52,6 @@ public static class Commands
                         : Where(string.Join(' ', words.Skip(1)));
                 case "look":
                     return Look();
-                case "TEMPLOAD":
-                    Game.Loader.LoadScene(words[1]);
-                    return null;
             }
         }
         catch (Exception exception) when (exception is FormatException || exception is IndexOutOfRangeException)

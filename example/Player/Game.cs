@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Banner;
 using Model.Battle;
@@ -42,24 +43,12 @@ public static partial class Game
         Engine.AddScene("LegacyBattle", LegacyBattle);
         SceneManager.LoadScene(0);
         Engine.Frame();
-        TEMPWIRE();
-    }
-    static void TEMPWIRE()
-    {
-        var m = Object.FindObjectOfType<MainMenuScreen>();
-        foreach (var b in Object.FindObjectsOfType<Button>())
-        {
-            if (b.name == "Level1Button") b.onClick.AddListener(() => m.StartLevel("Level1"));
-            if (b.name == "LegacyBattleButton") b.onClick.AddListener(() => m.StartLevel("LegacyBattle"));
-            if (b.name == "ClearSaveButton") b.onClick.AddListener(m.ClearSave);
-            if (b.name == "ExitButton") b.onClick.AddListener(m.Exit);
-        }
     }
 
     private static void MakeAssets()
     {
         Profile = ScriptableObject.CreateInstance<ProfileController>();
-        material = Set((Material)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(Material)), ("colors", new Dictionary<string, Color>())); // TEMP until the stand-in can make a material
+        material = new Material(Shader.Find("Standard"));
 
         var loading = Obj("LoadingScreen");
         var fade = loading.AddComponent<CanvasGroup>();
@@ -81,7 +70,7 @@ public static partial class Game
 
         Screens = ScriptableObject.CreateInstance<UIController>();
         var reference = typeof(UIController).GetNestedType("ScreenReference", BindingFlags.NonPublic);
-        Set(Screens, ("screens", ArrayOf(reference, new[] { menu, game, battle }, screen => Set(Activator.CreateInstance(reference, true), ("screenReference", (LazyLoadReference<GameObject>)screen)))));
+        Set(Screens, ("screens", ArrayOf(reference, new[] { menu, game, battle }.Select(screen => Set(Activator.CreateInstance(reference, true), ("screenReference", (LazyLoadReference<GameObject>)screen))))));
         Editor(Screens, "OnValidate");
 
         var effect = Obj("TextEffect");
@@ -171,13 +160,7 @@ public static partial class Game
     {
         foreach (var (name, value) in fields)
         {
-            var type = target.GetType();
-            FieldInfo field = null;
-            for (; field == null && type != null; type = type.BaseType)
-            {
-                field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            }
-            (field ?? throw new MissingFieldException(target.GetType().Name, name)).SetValue(target, value);
+            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
         }
         return target;
     }
@@ -185,13 +168,11 @@ public static partial class Game
     /// <summary>
     /// An array of a type the player can't name (a private serialized class).
     /// </summary>
-    private static Array ArrayOf<TSource>(Type type, TSource[] items, Func<TSource, object> make)
+    private static Array ArrayOf(Type type, IEnumerable<object> items)
     {
-        var array = Array.CreateInstance(type, items.Length);
-        for (var i = 0; i < items.Length; i++)
-        {
-            array.SetValue(make(items[i]), i);
-        }
+        var made = items.ToArray();
+        var array = Array.CreateInstance(type, made.Length);
+        made.CopyTo(array, 0);
         return array;
     }
 
@@ -200,6 +181,6 @@ public static partial class Game
     /// </summary>
     private static void Editor(object target, string method)
     {
-        target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(target, null);
+        target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, null);
     }
 }

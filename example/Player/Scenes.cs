@@ -1,3 +1,6 @@
+using System;
+using System.Linq;
+using System.Reflection;
 using Banner;
 using Model.Battle;
 using TMPro;
@@ -18,10 +21,10 @@ public static partial class Game
 
     private static void Level1()
     {
-        var (map, state) = Level("Level1", new Vector2Int(4, 4), new[] { V(4, 7), V(3, 8), V(4, 8) }, new[] { V(5, 6), V(6, 5), V(6, 6) });
-        var resource = typeof(MapCollectable).GetNestedType("ResourceData", System.Reflection.BindingFlags.NonPublic);
-        var items = ArrayOf(resource, new[] { ("gold", 100), ("ru", 20), ("re", 5), ("small_warriors", 1) },
-            item => Set(System.Activator.CreateInstance(resource, true), ("id", item.Item1), ("value", item.Item2)));
+        var (map, state) = Level("Level1", V(4, 4), new[] { V(4, 7), V(3, 8), V(4, 8) }, new[] { V(5, 6), V(6, 5), V(6, 6) });
+        var resource = typeof(MapCollectable).GetNestedType("ResourceData", BindingFlags.NonPublic);
+        var items = ArrayOf(resource, new[] { ("gold", 100), ("ru", 20), ("re", 5), ("small_warriors", 1) }
+            .Select(item => Set(Activator.CreateInstance(resource, true), ("id", item.Item1), ("value", item.Item2))));
         Set(Obj("Pickup").AddComponent<MapCollectable>(), ("map", map), ("levelState", state), ("profile", Profile), ("effectController", Effects),
             ("id", "obj.pickup"), ("items", items), ("coord", V(6, 3)));
         Set(Obj("WatchTower").AddComponent<MapWatchTower>(), ("map", map), ("coord", V(1, 7)));
@@ -40,11 +43,12 @@ public static partial class Game
         var flag = Object.Instantiate(Banners.Prefabs[1], banner.transform);
         flag.name = Banners.Prefabs[1].name;
         Set(banner.AddComponent<BannerController>(), ("settings", Banners), ("viewObject", flag), ("generator", flag.GetComponent<BannerGenerator>()), ("selected", true));
+        army.transform.rotation = Quaternion.Euler(0f, 120f, 0f);
     }
 
     private static void Level2()
     {
-        var (map, state) = Level("Level2", new Vector2Int(5, 5), new[] { V(3, 8), V(4, 8) }, new[] { V(6, 6), V(7, 6) });
+        var (map, state) = Level("Level2", V(5, 5), new[] { V(3, 8), V(4, 8) }, new[] { V(6, 6), V(7, 6) });
         Portal(map, state, "Level1", V(3, 7));
     }
 
