@@ -43,11 +43,14 @@ public sealed class GameTests : EngineTest
     public void ClearSaveDeletesProfileAndLevelStates()
     {
         EnterLevel();
-        Play("click ExitToMenuButton", "wait 0.1");
+        ClickAt("Pickup");
+        Play("wait 1", "click ExitToMenuButton", "wait 0.1");
         Assert.Equal(2, Directory.GetFiles(Application.persistentDataPath, "*", SearchOption.AllDirectories).Length);
         Play("click ClearSaveButton");
         Assert.Empty(Directory.GetFiles(Application.persistentDataPath, "*", SearchOption.AllDirectories));
         Assert.Null(Game.Profile.Player.Map);
+        EnterLevel();
+        Assert.Contains("GameStatus: 0|0|0", Commands.Run("look"));
     }
 
     [Fact]

@@ -68,6 +68,7 @@ public sealed class GameScreen : AnimatedBaseScreen<GamePresenter>
 	{
 		cameraController = presenter.cameraController;
 		profile.Player.Items.OnUpdate += UpdateResources;
+		UpdateGameStatus();
 	}
 
 	public override void OnHide()

@@ -43,8 +43,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public BoxCollider collider { get; internal set; }
-        public Vector3 point { get; internal set; }
-        public float distance { get; internal set; }
     }
 
     public static class Physics
@@ -77,7 +75,7 @@ namespace UnityEngine
                 }
                 if (near > far || near < 0f || near > best) continue;
                 best = near;
-                hitInfo = new RaycastHit { collider = box, point = ray.GetPoint(near), distance = near };
+                hitInfo = new RaycastHit { collider = box };
             }
             return hitInfo.collider != null;
         }

@@ -52,7 +52,7 @@ namespace UnityEngine
         public TouchPhase phase;
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Ended }
 
     public static class Application
     {
@@ -88,7 +88,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
     }
 
     public static class SceneManager
@@ -96,6 +95,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(int sceneBuildIndex) => Engine.LoadScene(sceneBuildIndex);
         public static void LoadScene(string sceneName) => Engine.LoadScene(Engine.SceneIndex(sceneName));
         public static AsyncOperation LoadSceneAsync(string sceneName) => Engine.LoadSceneAsync(Engine.SceneIndex(sceneName));
-        public static Scene GetActiveScene() => new Scene { name = Engine.SceneName(Engine.activeScene), buildIndex = Engine.activeScene };
+        public static Scene GetActiveScene() => new Scene { name = Engine.SceneName(Engine.activeScene) };
     }
 }
