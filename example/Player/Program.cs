@@ -1,3 +1,4 @@
+// Stands in for the engine's player (Unity can't run here): it makes the assets and scenes and plays typed input.
 using System;
 using UnityEngine;
 
