@@ -31,6 +31,9 @@ public class ModelLogicTests
     [InlineData("a-(b-c)", 2)]
     [InlineData("b*(-c)", -6)]
     [InlineData("2*(1+2*3)", 14)]
+    [InlineData("c", 3)]
+    [InlineData("(7)", 7)]
+    [InlineData("a+(b)", 3)]
     public void ArithmeticKeepsPrecedenceOrderAndBrackets(string expression, int expected)
     {
         Assert.Equal(expected, Eval(expression));

@@ -161,7 +161,7 @@ namespace Model.Logic.Parse
 			rootToken.PushOperandPairsOnTop (Type.Or);
 			rootToken.PushOperandPairsOnTop (Type.Xor);
 
-			// Removes single-child wrappers left by brackets and the root.
+			// Removes single-child wrappers left by brackets and the root; a lone literal takes their place.
 			rootToken.CutExtraLeafs ();
 			return rootToken;
 		}
@@ -273,7 +273,9 @@ namespace Model.Logic.Parse
 
 		public void CutExtraLeafs ()
 		{
-			if (childrens.Count == 1 && childrens [0].TypeInfo == Type.RootOperation) {
+			if (childrens.Count == 1 && childrens [0].CanReturnValue ()) {
+				TypeInfo = childrens [0].TypeInfo;
+				Value = childrens [0].Value;
 				childrens = childrens [0].childrens;
 				CutExtraLeafs ();
 			}
