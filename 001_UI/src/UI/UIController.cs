@@ -113,9 +113,9 @@ namespace UI
             
             internal bool SupportType(Type type) => type.FullName == screenId;
             /// <summary>
-            /// Requires the asset to be set and to carry an IScreen component.
+            /// An entry with no asset, or whose asset carries no IScreen component, gets no id.
             /// </summary>
-            internal void FixType() => screenId = screenReference.asset.GetComponent<IScreen>().PresenterType.FullName;
+            internal void FixType() => screenId = screenReference.asset == null ? null : screenReference.asset.GetComponent<IScreen>()?.PresenterType.FullName;
     
             internal GameObject GetPrefab() => screenReference.asset;
         }
