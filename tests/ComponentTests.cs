@@ -100,6 +100,20 @@ public class ComponentTests : EngineTest
     }
 
     [Fact]
+    public void GeneratorsGivenTheSameFactionDataEachBuildTheirOwnShape()
+    {
+        BannerScene(out var settings);
+        var small = BannerPrefab("Small", new Material(Shader.Find("Banner"))).GetComponent<BannerGenerator>();
+        var large = BannerPrefab("Large", new Material(Shader.Find("Banner"))).GetComponent<BannerGenerator>();
+        Set(large, "rect", new Rect(0, 0, 2, 2));
+
+        small.Init(settings.GetFactionData(0));
+        large.Init(settings.GetFactionData(0));
+
+        Assert.Equal((1f, 2f), (small.GetComponent<MeshFilter>().sharedMesh.vertices.Max(v => v.x), large.GetComponent<MeshFilter>().sharedMesh.vertices.Max(v => v.x)));
+    }
+
+    [Fact]
     public void SelectBobsTheBannerAndDeselectStopsItAfterTheCycle()
     {
         var controller = BannerScene(out _);

@@ -114,6 +114,7 @@ public sealed class GameTests : EngineTest
     {
         EnterLevel();
         var pickup = Named("Pickup").Single().gameObject;
+        Assert.Equal(0, Find<MapCollectable>().FactionId);
         ClickAt("Pickup");
         Play("wait 1");
         Assert.Equal((100, 20, 5, 1), (Game.Profile.Player["gold"], Game.Profile.Player["ru"], Game.Profile.Player["re"], Game.Profile.Player["small_warriors"]));
@@ -131,7 +132,7 @@ public sealed class GameTests : EngineTest
     {
         EnterLevel();
         var state = Find<MapObjectsState>();
-        Assert.Equal(0, state["c0_9"]);
+        Assert.Equal((0, 0), (state["c0_9"], Find<MapWatchTower>().FactionId));
         ClickAt("WatchTower");
         Play("wait 2");
         Assert.Equal(1, state["c0_9"]);
@@ -141,6 +142,7 @@ public sealed class GameTests : EngineTest
     public void PortalLoadsItsTargetMapAndRecordsIt()
     {
         EnterLevel();
+        Assert.Equal(0, Find<MapPortal>().FactionId);
         ClickAt("Portal");
         Play("wait 1.3");
         Assert.Equal(("Level1", "Level2"), (Scene, Game.Profile.Player.Map));
@@ -159,6 +161,7 @@ public sealed class GameTests : EngineTest
         Play("click RetreatButton", "wait 3");
         Assert.Equal("Level1", Scene);
         Assert.StartsWith("Army ", Commands.Run("where Army"));
+        Assert.Equal(0, Find<EnemyArmy>().FactionId);
         Assert.Null(Game.Profile.Player.EnemySquad);
     }
 

@@ -137,6 +137,30 @@ public sealed class MapTests : EngineTest
     }
 
     [Fact]
+    public void Resizing_in_the_editor_keeps_the_old_cells_gives_new_rows_defaults_and_replaces_the_tiles()
+    {
+        void Set(object target, string field, object value) => target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(target, value);
+        void Invoke(object target, string method) => target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, null);
+        MapView view = null;
+        Engine.MakePrefabs(() =>
+        {
+            var settings = ScriptableObject.CreateInstance<TilesSettings>();
+            Set(settings, "tilesToAdd", new[] { new GameObject("land") });
+            Set(settings, "tiles", new TilesSettings.TileSettings[0]);
+            Invoke(settings, "UpdateSettings");
+            view = new GameObject("map").AddComponent<MapView>();
+            Set(view, "settings", settings);
+            view.SetData(new Vector2Int(2, 2), LandCells(2));
+            view[1, 0].height = 3;
+            Set(view, "size", new Vector2Int(2, 3));
+            Invoke(view, "OnValidate");
+        });
+
+        Assert.Equal((3, 0), (view[1, 0].height, view[0, 2].height));
+        Assert.Equal(4, view.transform.childCount);
+    }
+
+    [Fact]
     public void Hero_comes_back_to_a_saved_cell_with_x_0()
     {
         var view = MakeMap(LandCells(10), 10);

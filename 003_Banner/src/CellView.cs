@@ -55,8 +55,7 @@ public sealed class CellView : MonoBehaviour, ICellView
 				AddBorder(borderRocksPrefab, i);
 			}
 			else if (dh == 1) AddBorder(downhillPrefab, i);
-
-			if (dh > 1) AddBorder(borderRocksPrefab, i);
+			else if (dh > 1) AddBorder(borderRocksPrefab, i);
 		}
 	}
 
@@ -83,6 +82,7 @@ public sealed class CellView : MonoBehaviour, ICellView
 		{
 			DestroySafe(border);
 		}
+		borders.Clear();
 	}
-	private void DestroySafe(GameObject tile) => Destroy(tile);
+	private void DestroySafe(GameObject tile) { if (Application.isPlaying) Destroy(tile); else DestroyImmediate(tile); }
 }

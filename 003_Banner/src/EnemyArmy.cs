@@ -21,7 +21,8 @@ public class EnemyArmy : MonoBehaviour, ICellObject
     [SerializeField] private Vector2Int coord;
     [SerializeField] private Status status;
 
-    public int FactionId => FactionId;
+    [SerializeField] private int factionId;
+    public int FactionId => factionId;
 
     public void Touch()
     {
@@ -138,11 +139,11 @@ public class EnemyArmy : MonoBehaviour, ICellObject
 
     private void FindDeps()
     {
-        if (map is null)
+        if (map == null)
         {
             map = FindAnyObjectByType<MapView>();
         }
-        if (levelState is null)
+        if (levelState == null)
         {
             levelState = FindAnyObjectByType<MapObjectsState>();
         }

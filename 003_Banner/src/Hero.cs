@@ -158,11 +158,11 @@ public sealed class Hero : MonoBehaviour
 
     private void FindDeps()
     {
-        if (map is null)
+        if (map == null)
         {
             map = FindAnyObjectByType<MapView>();
         }
-        if (levelState is null)
+        if (levelState == null)
         {
             levelState = FindAnyObjectByType<MapObjectsState>();
         }

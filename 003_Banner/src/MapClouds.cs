@@ -26,7 +26,8 @@ public sealed class MapClouds : MonoBehaviour
     private bool[] openedMask;
     private Transform[] clouds;
     
-    public int FactionId => FactionId;
+    [SerializeField] private int factionId;
+    public int FactionId => factionId;
 
     private void Awake()
     {
@@ -167,11 +168,11 @@ public sealed class MapClouds : MonoBehaviour
 
     private void FindDeps()
     {
-        if (map is null)
+        if (map == null)
         {
             map = FindAnyObjectByType<MapView>();
         }
-        if (levelState is null)
+        if (levelState == null)
         {
             levelState = FindAnyObjectByType<MapObjectsState>();
         }

@@ -20,7 +20,8 @@ public sealed class MapCollectable : MonoBehaviour, ICellObject
     [SerializeField] private Vector2Int coord;
     [SerializeField] private bool collected;
 
-    public int FactionId => FactionId;
+    [SerializeField] private int factionId;
+    public int FactionId => factionId;
 
     public void Touch()
     {
@@ -95,11 +96,11 @@ public sealed class MapCollectable : MonoBehaviour, ICellObject
 
     private void FindDeps()
     {
-        if (map is null)
+        if (map == null)
         {
             map = FindAnyObjectByType<MapView>();
         }
-        if (levelState is null)
+        if (levelState == null)
         {
             levelState = FindAnyObjectByType<MapObjectsState>();
         }

@@ -15,7 +15,8 @@ public sealed class MapPortal : MonoBehaviour, ICellObject
     [SerializeField] private string targetWorld;
     [SerializeField] private Vector2Int coord;
 
-    public int FactionId => FactionId;
+    [SerializeField] private int factionId;
+    public int FactionId => factionId;
 
     public void Touch()
     {
@@ -62,11 +63,11 @@ public sealed class MapPortal : MonoBehaviour, ICellObject
 
     private void FindDeps()
     {
-        if (map is null)
+        if (map == null)
         {
             map = FindAnyObjectByType<MapView>();
         }
-        if (levelState is null)
+        if (levelState == null)
         {
             levelState = FindAnyObjectByType<MapObjectsState>();
         }

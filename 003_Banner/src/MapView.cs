@@ -151,9 +151,9 @@ public sealed class MapView : MonoBehaviour
                     ? new CellData { height = -1, type = TerrainType.None, angle = 30 }
                     : new CellData { height = 0, type = TerrainType.Land, angle = 30 };
                 // Old index uses arraySize, the layout before this resize, so a cell keeps its (x,
-                // y) coordinate when the column height changes.
+                // y) coordinate when the column height changes; a row past the old height is new.
                 var targetCellId = x * arraySize.y + y; 
-                if (cells != null && targetCellId >= 0 && targetCellId < cells.Length && cells[targetCellId] != null)
+                if (cells != null && y < arraySize.y && targetCellId >= 0 && targetCellId < cells.Length && cells[targetCellId] != null)
                 {
                     data = cells[targetCellId];
                 }
@@ -163,6 +163,7 @@ public sealed class MapView : MonoBehaviour
         }
         cells = newCells;
         UpdateTiles();
+        navigationMap = null;
         // Updated only after the copy, since the loop above still needs the previous layout.
         arraySize = size;
     }
@@ -393,7 +394,7 @@ public sealed class MapView : MonoBehaviour
 
     private void DestroySafe(GameObject tile)
     {
-        Destroy(tile);
+        if (Application.isPlaying) Destroy(tile); else DestroyImmediate(tile);
     }
 
     public TilesSettings.TileSettings[] GetTiles()

@@ -12,7 +12,8 @@ public sealed class MapWatchTower : MonoBehaviour, ICellObject
 
 	[SerializeField] private int exploreRange = 5;
 
-	public int FactionId => FactionId;
+	[SerializeField] private int factionId;
+	public int FactionId => factionId;
 
 	/// <summary>
 	/// Fog is looked up on every call, so nothing happens when no MapClouds exists in the scene.
@@ -69,6 +70,6 @@ public sealed class MapWatchTower : MonoBehaviour, ICellObject
 	/// </summary>
 	private void FindDeps()
 	{
-		if (map is null) map = FindAnyObjectByType<MapView>();
+		if (map == null) map = FindAnyObjectByType<MapView>();
 	}
 }

@@ -41,7 +41,7 @@ public sealed class TilesSettings : ScriptableObject
 
 		foreach (var tileToAdd in tilesToAdd)
 		{
-			if (existingTiles.Any(tile => tile.CellPrefab.asset == tileToAdd) == false)
+			if (tileToAdd != null && existingTiles.Any(tile => tile.CellPrefab.asset == tileToAdd) == false)
 			{
 				var settings = new TilesSettings.TileSettings();
 				settings.SetPrefab(tileToAdd);

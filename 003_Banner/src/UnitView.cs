@@ -107,7 +107,7 @@ public sealed class UnitView : MonoBehaviour {
             return;
         }
 
-        if (target == null)
+        if (target == null || !target.IsAlive)
         {
             TryFindNearestTarget();
         }

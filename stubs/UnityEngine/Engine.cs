@@ -216,7 +216,13 @@ namespace UnityEngine
         internal static void Destroy(Object target, float delay)
         {
             if (target is null) return;
-            if (!inFrame && delay <= 0f) DestroyNow(target);
+            // Destroy is refused in edit mode; DestroyImmediate (a negative delay here) is not.
+            if (delay >= 0f && !Application.isPlaying)
+            {
+                Debug.LogError("Destroy may not be called from edit mode: use DestroyImmediate");
+                return;
+            }
+            if (delay < 0f || !inFrame && delay <= 0f) DestroyNow(target);
             else pendingDestroys.Add((target, now + delay));
         }
 

@@ -58,6 +58,9 @@ namespace UnityEngine
     {
         public static void Quit() => Engine.Quit();
 
+        // Making the assets is the editor's part: edit mode.
+        public static bool isPlaying => !Engine.makingPrefabs;
+
         // The engine makes the folder before the game reads its path.
         public static string persistentDataPath =>
             Directory.CreateDirectory(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH") is { Length: > 0 } path ? path : Path.Combine(Directory.GetCurrentDirectory(), "persistent")).FullName;

@@ -26,19 +26,18 @@ namespace Banner
         [SerializeField]
         private Mesh bannerMesh;
         /// <summary>
-        /// The caches are static and shared by every generator, keyed by BannerData reference, not
-        /// by content.
+        /// The caches are kept per generator, so its own rect, source mesh and sway shape its banner;
+        /// they are keyed by BannerData reference, not by content.
         /// </summary>
-        private static Dictionary<BannerData, Material> cashedMaterials
+        private Dictionary<BannerData, Material> cashedMaterials
             = new Dictionary<BannerData, Material>();
-        private static Dictionary<BannerData, Mesh> cashedMeshes
+        private Dictionary<BannerData, Mesh> cashedMeshes
             = new Dictionary<BannerData, Mesh>();
         public void Init(BannerData newData)
         {
-            // The entries for the old data are dropped before switching. Another generator sharing
-            // that data loses its cache entry too, though it keeps its assigned mesh.
-            cashedMaterials.Remove(data);
-            cashedMeshes.Remove(data);
+            // The mesh and material made for the old data are dropped and destroyed before switching.
+            if (cashedMaterials.Remove(data, out var oldMaterial)) Destroy(oldMaterial);
+            if (cashedMeshes.Remove(data, out var oldMesh)) Destroy(oldMesh);
             data = newData;
             meshFilter.sharedMesh = GetMesh(data);
             meshRenderer.sharedMaterial = GetMaterial(data);
@@ -85,7 +84,8 @@ namespace Banner
             {
                 return;
             }
-            meshFilter.sharedMesh = GenerateMesh(data);
+            if (cashedMeshes.TryGetValue(data, out var oldMesh)) DestroyImmediate(oldMesh);
+            meshFilter.sharedMesh = cashedMeshes[data] = GenerateMesh(data);
         }
         public Mesh GenerateMesh(BannerData data)
         {
@@ -97,6 +97,7 @@ namespace Banner
             }
             var vertices = targetMesh.vertices;
             var indecies = targetMesh.triangles;
+            if (targetMesh != bannerMesh) DestroyImmediate(targetMesh);
             var mainUVs = new Vector2[vertices.Length];
             var symbolUVs = new Vector2[vertices.Length];
             var colors = new Color[vertices.Length];
@@ -156,8 +157,8 @@ namespace Banner
         }
         private void OnDestroy()
         {
-            cashedMeshes.Remove(data);
-            cashedMaterials.Remove(data);
+            if (cashedMeshes.Remove(data, out var mesh)) Destroy(mesh);
+            if (cashedMaterials.Remove(data, out var material)) Destroy(material);
         }
     }
 }
