@@ -216,19 +216,18 @@ namespace UnityEngine
         internal static void Destroy(Object target, float delay)
         {
             if (target is null) return;
-            // Destroy is refused in edit mode; DestroyImmediate (a negative delay here) is not.
-            if (delay >= 0f && !Application.isPlaying)
+            if (!Application.isPlaying)
             {
                 Debug.LogError("Destroy may not be called from edit mode: use DestroyImmediate");
                 return;
             }
-            if (delay < 0f || !inFrame && delay <= 0f) DestroyNow(target);
+            if (!inFrame && delay <= 0f) DestroyNow(target);
             else pendingDestroys.Add((target, now + delay));
         }
 
-        static void DestroyNow(Object target)
+        internal static void DestroyNow(Object target)
         {
-            if (target.destroyed) return;
+            if (target is null || target.destroyed) return;
             if (target is Transform) return;
             var gos = target is GameObject root ? root.Tree(false).ToArray() : Array.Empty<GameObject>();
             var dying = target is GameObject ? gos.SelectMany(g => g.components.OfType<MonoBehaviour>()).ToArray()
