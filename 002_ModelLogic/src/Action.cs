@@ -108,33 +108,33 @@ namespace Model.Logic
 		/// </summary>
 		public static Action ParseFromCompactString (string actionString)
 		{
-			string stricted = actionString.Replace (" ", string.Empty);
+			string stripped = actionString.Replace (" ", string.Empty);
 			Action action = null;
-			if (TryParseAction (stricted, "+=", Type.add, out action)) {
+			if (TryParseAction (stripped, "+=", Type.add, out action)) {
 				return action;
 			}
 
-			if (TryParseAction (stricted, "-=", Type.sub, out action)) {
+			if (TryParseAction (stripped, "-=", Type.sub, out action)) {
 				return action;
 			}
 
-			if (TryParseAction (stricted, "++", Type.inc, out action)) {
+			if (TryParseAction (stripped, "++", Type.inc, out action)) {
 				return action;
 			}
 
-			if (TryParseAction (stricted, "--", Type.dec, out action)) {
+			if (TryParseAction (stripped, "--", Type.dec, out action)) {
 				return action;
 			}
 
-			if (TryParseAction (stricted, "*=", Type.mult, out action)) {
+			if (TryParseAction (stripped, "*=", Type.mult, out action)) {
 				return action;
 			}
 
-			if (TryParseAction (stricted, "/=", Type.div, out action)) {
+			if (TryParseAction (stripped, "/=", Type.div, out action)) {
 				return action;
 			}
 		
-			if (TryParseAction (stricted, "=", Type.set, out action)) {
+			if (TryParseAction (stripped, "=", Type.set, out action)) {
 				return action;
 			}
 
@@ -145,18 +145,18 @@ namespace Model.Logic
 		/// Splits on every occurrence, so only the first two pieces are used: "a+=1+=2" yields item
 		/// "a" and value "1". For "x++" the value is empty.
 		/// </summary>
-		private static bool TryParseAction (string stricted, string actionString, Type actionType, out Action action)
+		private static bool TryParseAction (string stripped, string operatorString, Type actionType, out Action action)
 		{
 			action = null;
-			if (stricted.Contains (actionString)) {
-				string[] splited = stricted.Split (new string[] { actionString }, StringSplitOptions.None);
-				string item = splited [0];
+			if (stripped.Contains (operatorString)) {
+				string[] parts = stripped.Split (new string[] { operatorString }, StringSplitOptions.None);
+				string item = parts [0];
 				string value = "";
-				if (splited.Length > 1) {
-					value = splited [1];
+				if (parts.Length > 1) {
+					value = parts [1];
 				}
 
-				if (splited.Length >= 2) {
+				if (parts.Length >= 2) {
 					action = new Action (actionType, item, value);
 					return true;
 				}

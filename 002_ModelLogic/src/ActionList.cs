@@ -12,7 +12,7 @@ namespace Model.Logic
 	[JsonConverter (typeof(ActionListConverter))]
 	public sealed class ActionList : List<Action>
 	{
-		private const string Delimeter = ";";
+		private const string Delimiter = ";";
 
 		public string SerializeCompact ()
 		{
@@ -45,7 +45,7 @@ namespace Model.Logic
 					}
 				}
 
-				return string.Join (Delimeter, actionStrings.ToArray ());
+				return string.Join (Delimiter, actionStrings.ToArray ());
 			}
 
 			return string.Empty;
@@ -62,7 +62,7 @@ namespace Model.Logic
 			}
 
 			ActionList result = new ActionList ();
-			foreach (string actionString in jsonString.Split (new string[]{ Delimeter }, System.StringSplitOptions.None)) {
+			foreach (string actionString in jsonString.Split (new string[]{ Delimiter }, System.StringSplitOptions.None)) {
 				Action action = Action.ParseFromCompactString (actionString);
 				if (action != null) {
 					result.Add (action);

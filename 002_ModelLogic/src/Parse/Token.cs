@@ -291,19 +291,19 @@ namespace Model.Logic.Parse
 		/// </summary>
 		private static Token PushBracketsToStack (List<Token> tokens)
 		{
-			Stack<Token> childrens = new Stack<Token> ();
+			Stack<Token> containers = new Stack<Token> ();
 			Token root = new Token{ TypeInfo = Type.RootOperation };
-			childrens.Push (root);
+			containers.Push (root);
 			for (int i = 0; i < tokens.Count; ++i) {
-				childrens.Peek ().childrens.Add (tokens [i]);
+				containers.Peek ().childrens.Add (tokens [i]);
 				if (tokens [i].TypeInfo == Type.OpenBracket) {
 					tokens [i].TypeInfo = Type.RootOperation;
-					childrens.Push (tokens [i]);
+					containers.Push (tokens [i]);
 				}
 				if (tokens [i].TypeInfo == Type.CloseBracket) {
 					tokens [i].TypeInfo = Type.Empty;
-					if (childrens.Count > 1) {
-						childrens.Pop ();
+					if (containers.Count > 1) {
+						containers.Pop ();
 					} else {
 						Debug.LogError ("Too many close brackets");
 					}
