@@ -109,10 +109,10 @@ public sealed class BattleState : MonoBehaviour, ISquadsController
         if(!battleStarted)
             return;
 
-        CheckVicrotyConditions();
+        CheckVictoryConditions();
     }
 
-    private void CheckVicrotyConditions()
+    private void CheckVictoryConditions()
     {
         // All on an empty map is true, so a side with no squads counts as defeated on the first
         // checked frame.

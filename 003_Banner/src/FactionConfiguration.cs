@@ -23,7 +23,7 @@ public sealed class FactionConfiguration : ScriptableObject
     public static readonly Faction DefaultFaction = new Faction(-1, 100);
 
     public Faction[] Factions => factions;
-    public Faction this[int factiopnId] => GetFaction(factiopnId);
+    public Faction this[int factionId] => GetFaction(factionId);
 
     public Faction GetFaction(int id)
     {

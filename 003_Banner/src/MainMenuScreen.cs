@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Profile;
 using UI;
 
-#region PreseentView
+#region Presenter
 
 public sealed class MainMenuPresenter
 {

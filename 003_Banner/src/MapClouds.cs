@@ -118,11 +118,11 @@ public sealed class MapClouds : MonoBehaviour
         }
     }
 
-    private void OpenCell(Vector2Int playerCoord)
+    private void OpenCell(Vector2Int mapCoord)
     {
         // offset maps map coordinates into this cloud grid, which may be smaller than or shifted
         // from the map.
-        var coord = playerCoord - offset;
+        var coord = mapCoord - offset;
         if (coord.x < 0 || coord.y < 0 || coord.x >= size.x || coord.y >= size.y)
         {
             return;

@@ -20,14 +20,14 @@ public sealed class UnitData
     {
         // Level 1 gives the base values; each extra level adds one delta. With maxLives 100, delta
         // 20 and level 3: 100 + 20 * 2 = 140.
-        var tDelta = level - 1;
+        var factor = level - 1;
         return new UnitData
         {
             type = type,
             size = size,
-            maxLives = maxLives + delta.MaxLives * tDelta,
-            attackRange = attackRange + delta.attackRange * tDelta,
-            speed = speed + delta.speed * tDelta,
+            maxLives = maxLives + delta.MaxLives * factor,
+            attackRange = attackRange + delta.attackRange * factor,
+            speed = speed + delta.speed * factor,
         };
     }
 }

@@ -268,11 +268,11 @@ public sealed class UnitView : MonoBehaviour {
     private Color GetColor(int factionId) => factionColors[(factionId + factionColors.Length) % factionColors.Length];
 
     private void Reset() {
-        FindRendeders();
+        FindRenderers();
     }
 
     [ContextMenu("Find renderers")]
-    private void FindRendeders() {
+    private void FindRenderers() {
         renderers = GetComponentsInChildren<MeshRenderer>();
     }
 

@@ -29,15 +29,15 @@ namespace Banner
         /// The caches are kept per generator, so its own rect, source mesh and sway shape its banner;
         /// they are keyed by BannerData reference, not by content.
         /// </summary>
-        private Dictionary<BannerData, Material> cashedMaterials
+        private Dictionary<BannerData, Material> cachedMaterials
             = new Dictionary<BannerData, Material>();
-        private Dictionary<BannerData, Mesh> cashedMeshes
+        private Dictionary<BannerData, Mesh> cachedMeshes
             = new Dictionary<BannerData, Mesh>();
         public void Init(BannerData newData)
         {
             // The mesh and material made for the old data are dropped and destroyed before switching.
-            if (cashedMaterials.Remove(data, out var oldMaterial)) Destroy(oldMaterial);
-            if (cashedMeshes.Remove(data, out var oldMesh)) Destroy(oldMesh);
+            if (cachedMaterials.Remove(data, out var oldMaterial)) Destroy(oldMaterial);
+            if (cachedMeshes.Remove(data, out var oldMesh)) Destroy(oldMesh);
             data = newData;
             meshFilter.sharedMesh = GetMesh(data);
             meshRenderer.sharedMaterial = GetMaterial(data);
@@ -49,22 +49,22 @@ namespace Banner
         }
         private Material GetMaterial(BannerData data)
         {
-            if (cashedMaterials.ContainsKey(data))
+            if (cachedMaterials.ContainsKey(data))
             {
-                return cashedMaterials[data];
+                return cachedMaterials[data];
             }
             var mat = CreateMaterial(data);
-            cashedMaterials.Add(data, mat);
+            cachedMaterials.Add(data, mat);
             return mat;
         }
         private Mesh GetMesh(BannerData data)
         {
-            if (cashedMeshes.ContainsKey(data))
+            if (cachedMeshes.ContainsKey(data))
             {
-                return cashedMeshes[data];
+                return cachedMeshes[data];
             }
             var mesh = GenerateMesh(data);
-            cashedMeshes.Add(data, mesh);
+            cachedMeshes.Add(data, mesh);
             return mesh;
         }
         private Material CreateMaterial(BannerData data)
@@ -84,8 +84,8 @@ namespace Banner
             {
                 return;
             }
-            if (cashedMeshes.TryGetValue(data, out var oldMesh)) DestroyImmediate(oldMesh);
-            meshFilter.sharedMesh = cashedMeshes[data] = GenerateMesh(data);
+            if (cachedMeshes.TryGetValue(data, out var oldMesh)) DestroyImmediate(oldMesh);
+            meshFilter.sharedMesh = cachedMeshes[data] = GenerateMesh(data);
         }
         public Mesh GenerateMesh(BannerData data)
         {
@@ -96,7 +96,7 @@ namespace Banner
                 targetMesh = CreateDummy();
             }
             var vertices = targetMesh.vertices;
-            var indecies = targetMesh.triangles;
+            var indices = targetMesh.triangles;
             if (targetMesh != bannerMesh) DestroyImmediate(targetMesh);
             var mainUVs = new Vector2[vertices.Length];
             var symbolUVs = new Vector2[vertices.Length];
@@ -120,7 +120,7 @@ namespace Banner
             mesh.SetUVs(0, mainUVs);
             mesh.SetUVs(1, symbolUVs);
             mesh.SetColors(colors);
-            mesh.SetTriangles(indecies, 0);
+            mesh.SetTriangles(indices, 0);
             mesh.RecalculateBounds();
             mesh.RecalculateNormals();
             // Passing true releases the CPU copy, so this mesh cannot be read or edited from
@@ -146,19 +146,19 @@ namespace Banner
                 (Vector3)rect.center + new Vector3(scale.x, -scale.y),
                 (Vector3)rect.center + new Vector3(-scale.x, -scale.y),
             };
-            var indecies = new List<int>()
+            var indices = new List<int>()
             {
                 0,1,2,
                 0,2,3
             };
             mesh.SetVertices(vertices);
-            mesh.SetTriangles(indecies, 0);
+            mesh.SetTriangles(indices, 0);
             return mesh;
         }
         private void OnDestroy()
         {
-            if (cashedMeshes.Remove(data, out var mesh)) Destroy(mesh);
-            if (cashedMaterials.Remove(data, out var material)) Destroy(material);
+            if (cachedMeshes.Remove(data, out var mesh)) Destroy(mesh);
+            if (cachedMaterials.Remove(data, out var material)) Destroy(material);
         }
     }
 }
