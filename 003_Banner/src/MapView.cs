@@ -215,9 +215,8 @@ public sealed class MapView : MonoBehaviour
         var x = position.x / cellSize.x - position.z / cellSize.y * 0.5f;
         var fracX = x - Mathf.Round(x) + 0.5f;
         var fracY = y - Mathf.Round(y) + 0.5f;
-        var shift = ClosestHexShift(new UnityEngine.Vector2(fracX, fracY));
-        var mapY = (int)Mathf.Round(y);
-        return new Vector2Int((int)Mathf.Round(x) + size.x / 2, mapY + size.y / 2) + shift;
+        var shift = ClosestHexShift(new Vector2(fracX, fracY));
+        return new Vector2Int((int)Mathf.Round(x) + size.x / 2, (int)Mathf.Round(y) + size.y / 2) + shift;
     }
 
     /// <summary>
@@ -263,7 +262,6 @@ public sealed class MapView : MonoBehaviour
     private Map CreateMap()
     {
         var parameters = new CellParameters[size.x, size.y];
-        int count = 0;
         for (int x = 0; x < size.x; x++)
         {
             for (int y = 0; y < size.y; y++)
@@ -273,7 +271,6 @@ public sealed class MapView : MonoBehaviour
                 param.Type = data.type;
                 param.Neigbhors = data.neigbhors;
                 parameters[x, y] = param;
-                ++count;
             }
         }
         return new Map(parameters);
@@ -340,7 +337,7 @@ public sealed class MapView : MonoBehaviour
         }
         Gizmos.color = Color.green;
         // Draws a short green stub toward each neighbour that cellData allows moving to.
-        for (sbyte i = 0; i < Map.Neighbors.Length; i++)
+        for (int i = 0; i < Map.Neighbors.Length; i++)
         {
             var shift = Map.Neighbors[i];
             var neighborPosition = CellCoordToPosition(x + shift.x, y + shift.y, cellData.height);

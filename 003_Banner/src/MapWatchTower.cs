@@ -20,7 +20,7 @@ public sealed class MapWatchTower : MonoBehaviour, ICellObject
 	/// </summary>
 	public void Touch()
 	{
-		(UnityEngine.Object.FindObjectOfType<MapClouds>())?.Explore(coord, exploreRange);
+		FindObjectOfType<MapClouds>()?.Explore(coord, exploreRange);
 	}
 	/// <summary>
 	/// Order matters: the map must be found before the tower is snapped to its cell and registered

@@ -83,7 +83,7 @@ namespace Banner
         {
             // Maps the rect to −0.5..0.5 around its centre. A zero-width or zero-height rect
             // divides by zero.
-            return ((Vector2)position - normalizationRect.center)/normalizationRect.size;
+            return (position - normalizationRect.center)/normalizationRect.size;
         }
         private static Rect GetAspect(BannerSymbolFit fit, Vector2 size)
         {

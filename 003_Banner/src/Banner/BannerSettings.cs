@@ -57,13 +57,12 @@ namespace Banner
         }
         public BannerData GenerateRandom()
         {
-            var randomData = new BannerData(
+            return new BannerData(
                 GetRandom(main),
                 GetRandom(symbol),
                 GetRandom(colorPallete),
                 GetRandom(colorPallete),
                 GetRandom(colorPallete));
-            return randomData;
         }
         private T GetRandom<T>(T[] array)
         {

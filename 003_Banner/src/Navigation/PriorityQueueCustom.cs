@@ -84,8 +84,7 @@ namespace Navigation
         public P Peek()
         {
             if (Count == 0) throw new InvalidOperationException("Queue is empty.");
-            var item = itemList[0];
-            return item;
+            return itemList[0];
         }
         public void Clear()
         {

@@ -1,4 +1,3 @@
-using Model.Battle.Map;
 namespace Model.Battle.Map
 {
     public struct CellParameters

@@ -99,7 +99,7 @@ namespace Model.Battle.Map
                         continue;
                     }
                     distances[next] = distance;
-                    backSteps[next] = (i + 3) % 6 + 1;
+                    backSteps[next] = (i + 3) % Neighbors.Length + 1;
                     // CubeDistance never overestimates the steps left (next to a taken target it is
                     // one more on every cell alike), so the first end popped has a shortest path.
                     open.Enqueue(next, distance + CubeDistance(next, to));
